@@ -79,14 +79,14 @@ namespace BepInEx.Logging
 {
     public class ManualLogSource
     {
-        public ManualLogSource(string sourceName) => SourceName = sourceName;
+        private readonly string sourceName;
 
-        public string SourceName { get; }
+        public ManualLogSource(string sourceName) => this.sourceName = sourceName;
 
         public void LogInfo(object data) => Log("Info", data);
         public void LogError(object data) => Log("Error", data);
 
-        private void Log(string level, object data) => Console.WriteLine($"[{level}: {SourceName}] {data}");
+        private void Log(string level, object data) => Console.WriteLine($"[{level}: {sourceName}] {data}");
     }
 
     public static class Logger

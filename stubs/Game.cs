@@ -104,7 +104,6 @@ namespace GlobalEnums
 
     public enum HazardType { LAVA }
 
-    [System.Flags]
     public enum DamagePropertyFlags { None = 0 }
 
     public enum GatePosition { unknown }

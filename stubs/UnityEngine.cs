@@ -307,7 +307,7 @@ namespace UnityEngine
         public static Color black => new Color(0, 0, 0, 1);
     }
 
-    public enum KeyCode { None, N, F5, JoystickButton1 }
+    public enum KeyCode { N, F5, JoystickButton1 }
 
     public enum TextAnchor { MiddleCenter }
 
