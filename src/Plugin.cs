@@ -95,15 +95,16 @@ namespace Silk_SomeMOD
         }
     }
 
-    // 确保在角色TakeDamage之前保存安全位置
+    // 在角色TakeDamage之前记下位置，伤害致命时在其后保存
     [HarmonyPatch(typeof(HeroController), "TakeDamage")]
     public class TakeDamagePatch
     {
-        static void Prefix(HeroController __instance, GameObject go, GlobalEnums.CollisionSide damageSide, int damageAmount, GlobalEnums.HazardType hazardType, GlobalEnums.DamagePropertyFlags damagePropertyFlags = GlobalEnums.DamagePropertyFlags.None)
+        static void Prefix(HeroController __instance, GameObject go, GlobalEnums.CollisionSide damageSide, int damageAmount, GlobalEnums.HazardType hazardType, out (Vector3 position, string scene)? __state, GlobalEnums.DamagePropertyFlags damagePropertyFlags = GlobalEnums.DamagePropertyFlags.None)
         {
+            __state = null;
             try
             {
-                // The patch only records a position and never changes the damage. Exceptions are
+                // The patch only notes a position and never changes the damage. Exceptions are
                 // caught so the game's own TakeDamage still runs.
                 PlayerData playerData = __instance.playerData;
                 if (playerData != null)
@@ -114,10 +115,25 @@ namespace Silk_SomeMOD
                         // 获取当前位置并保存
                         string currentScene = SceneManager.GetActiveScene().name;
                         Vector3 currentPosition = __instance.transform.position;
-                        // 保存这个安全的位置信息
-                        PlayerDataManager.Instance.SaveSafePosition(currentPosition, currentScene);
+                        // 伤害生效后再保存这个安全的位置信息
+                        __state = (currentPosition, currentScene);
                     }
                 }
+            }
+            catch (System.Exception ex)
+            {
+                Plugin.logger.LogError($"TakeDamage补丁错误: {ex}");
+            }
+        }
+
+        // The game ignores a hit while the hero is invulnerable: the spot is saved only when the
+        // hit took the health to zero.
+        static void Postfix(HeroController __instance, (Vector3 position, string scene)? __state)
+        {
+            try
+            {
+                if (__state.HasValue && __instance.playerData.health <= 0)
+                    PlayerDataManager.Instance.SaveSafePosition(__state.Value.position, __state.Value.scene);
             }
             catch (System.Exception ex)
             {

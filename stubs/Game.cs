@@ -1,6 +1,6 @@
 // Plain stand-in for the game's own classes, not the real game: only the members that the plug-in,
-// the example and the tests call. Health, death, the active scene and the scene entry are kept as
-// plain values; nothing else of the game is played.
+// the example and the tests call. Health, invulnerability, death, the active scene and the scene
+// entry are kept as plain values; nothing else of the game is played.
 using System.Runtime.CompilerServices;
 using GlobalEnums;
 using TeamCherry.Localization;
@@ -15,6 +15,7 @@ public class PlayerData
 public class HeroControllerStates
 {
     public bool dead;
+    public bool invulnerable;
     public bool transitioning;
 }
 
@@ -31,6 +32,8 @@ public class HeroController : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void TakeDamage(GameObject go, CollisionSide damageSide, int damageAmount, HazardType hazardType, DamagePropertyFlags damagePropertyFlags = DamagePropertyFlags.None)
     {
+        if (cState.invulnerable)
+            return;
         playerData.health -= damageAmount;
         if (playerData.health <= 0)
             cState.dead = true;

@@ -37,6 +37,12 @@ namespace ReBack.Tests
             hero.TakeDamage(hero.gameObject, GlobalEnums.CollisionSide.other, 4, GlobalEnums.HazardType.LAVA);
             Assert.False(Recorded);
 
+            // The game ignores a hit while the hero is invulnerable, so nothing is recorded.
+            hero.cState.invulnerable = true;
+            hero.TakeDamage(hero.gameObject, GlobalEnums.CollisionSide.other, 1, GlobalEnums.HazardType.LAVA);
+            Assert.False(Recorded);
+
+            hero.cState.invulnerable = false;
             hero.TakeDamage(hero.gameObject, GlobalEnums.CollisionSide.other, 1, GlobalEnums.HazardType.LAVA);
             Assert.Equal((new Vector3(3, 4, 0), "A", true), PlayerDataManager.Instance.GetLastSafePosition());
         }
