@@ -66,19 +66,6 @@ namespace Silk_SomeMOD
         {
             try
             {
-                // The language is read but not used in this method. The fallback keeps a
-                // FontManager failure from aborting the kill.
-                bool isChineseLanguage = false;
-                try
-                {
-                    LanguageCode currentLang = FontManager.CurrentLanguage;
-                    isChineseLanguage = currentLang == LanguageCode.ZH;
-                }
-                catch
-                {
-                    isChineseLanguage = false;
-                }
-                
                 HeroController hero = HeroController.instance;
                 // Skipped when already dead, so repeated presses do not stack damage during the
                 // death sequence.
