@@ -532,8 +532,7 @@ namespace Silk_SomeMOD
             bool isChineseLanguage = false;
             try
             {
-                LanguageCode currentLang = FontManager.CurrentLanguage;
-                isChineseLanguage = currentLang == LanguageCode.ZH;
+                isChineseLanguage = FontManager.CurrentLanguage == LanguageCode.ZH;
             }
             catch
             {
