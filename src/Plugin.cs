@@ -562,9 +562,9 @@ namespace Silk_SomeMOD
             GameObject canvasObj = new GameObject("CountdownCanvas");
             Canvas canvas = canvasObj.AddComponent<Canvas>();
             canvas.renderMode = RenderMode.ScreenSpaceOverlay;
-            // 32767 is the highest value sortingOrder accepts, so no other canvas can draw above
-            // this one.
-            canvas.sortingOrder = 32767; // 确保在最上面显示
+            // short.MaxValue is the highest value sortingOrder accepts, so no other canvas can draw
+            // above this one.
+            canvas.sortingOrder = short.MaxValue; // 确保在最上面显示
             canvas.overrideSorting = true;
             
             // 添加CanvasScaler组件来确保在不同分辨率下正常显示
