@@ -107,7 +107,7 @@ namespace Silk_SomeMOD
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Plugin.logger.LogError($"TakeDamage补丁错误: {ex}");
             }
@@ -122,7 +122,7 @@ namespace Silk_SomeMOD
                 if (__state.HasValue && __instance.playerData.health <= 0)
                     PlayerDataManager.Instance.SaveSafePosition(__state.Value.position, __state.Value.scene);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Plugin.logger.LogError($"TakeDamage补丁错误: {ex}");
             }
